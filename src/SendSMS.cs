@@ -55,9 +55,9 @@ namespace SendSMS
       bool blnResponse=true;
       try
       {
-				// Parameter names and values are joined without URL encoding, so the message text
-				// goes into the query as given.
-				string myUri = SendAPI + "?"+UserID+"=" + UserIDData+"&"+Password+"=" + PasswordIDData+"&"+SenderID+"=" + SenderIDData+"&"+Phone+"=" + MobileNo+"&"+MessageKey+"=" + Message;
+				// Only the message text is URL-encoded; the other names and values go into the query
+				// as given.
+				string myUri = SendAPI + "?"+UserID+"=" + UserIDData+"&"+Password+"=" + PasswordIDData+"&"+SenderID+"=" + SenderIDData+"&"+Phone+"=" + MobileNo+"&"+MessageKey+"=" + WebUtility.UrlEncode(Message);
 				HttpWebRequest req = (HttpWebRequest) WebRequest.Create(myUri);
 				// Timeout is in milliseconds: 200000 ms is 200 seconds.
 				req.Timeout=200000;
@@ -73,6 +73,7 @@ namespace SendSMS
 					// URL differs from the one sent.
 					SystemClass.GlobalError.ErrorHandling(100,null,false,SendAPI + "?"+UserID+"=" + UserIDData+"&"+Password+"=TestPwd&"+SenderID+"=" + SenderIDData+"&"+Phone+"=" + MobileNo+"&"+MessageKey+"=" + Message+"\r\n"+sr.ReadToEnd(),"Send SMS");
 				}
+				resp.Close();
 
 			}
 			catch(Exception er)
@@ -97,6 +98,7 @@ namespace SendSMS
 				HttpWebResponse resp = (HttpWebResponse) req.GetResponse();
 				StreamReader sr = new StreamReader(resp.GetResponseStream());
 				SystemClass.GlobalError.Show(sr.ReadToEnd(),"Send SMS");
+				resp.Close();
 			}
 			catch(Exception er)
 			{
@@ -117,7 +119,7 @@ namespace SendSMS
 				// With no send URL configured nothing is sent, yet the method still returns true.
 				if(sendapi != "")
 				{
-					string myUri = sendapi + "?"+ userid + "=" + useriddata+"&"+password1+"=" + passwordiddata+"&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "=" + Message;
+					string myUri = sendapi + "?"+ userid + "=" + useriddata+"&"+password1+"=" + passwordiddata+"&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "=" + WebUtility.UrlEncode(Message);
 					HttpWebRequest req = (HttpWebRequest) WebRequest.Create(myUri);     
 					req.Timeout=200000;
 					HttpWebResponse resp = (HttpWebResponse) req.GetResponse();
@@ -139,6 +141,7 @@ namespace SendSMS
 					{
 						SystemClass.GlobalError.ErrorHandling(100,null,ShowErrorMsg,sendapi + "?"+ userid + "=" + useriddata+"&"+password1+"=TestPwd&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "= Test Message\r\n"+sr.ReadToEnd() + "\r\n" + resp.StatusDescription,"Send SMS");
 					}
+					resp.Close();
 				}
 				return true;
 			}
@@ -159,6 +162,7 @@ namespace SendSMS
 			HttpWebResponse resp = (HttpWebResponse) req.GetResponse();
 			StreamReader sr = new StreamReader(resp.GetResponseStream());
 			SystemClass.GlobalError.Show(sr.ReadToEnd(),"Send SMS");
+			resp.Close();
 		}
 	
 	 /// <summary>

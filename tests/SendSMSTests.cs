@@ -56,10 +56,10 @@ public class SendSMSTests
 	public void SendMessageThroughNamedGatewayLogsReplyWithPasswordMasked()
 	{
 		var gateway = new Gateway(port);
-		Assert.True(sms.SendMessage(api + "send", "user", "pass", "from", "demo", "secret", "DEMO", "to", "text", "9876543210", "Hello", false));
+		Assert.True(sms.SendMessage(api + "send", "user", "pass", "from", "demo", "secret", "DEMO", "to", "text", "9876543210", "Hi & bye #1", false));
 		Assert.Equal(99, gateway.Credits);
-		Assert.Contains("SMS from DEMO to 9876543210: Hello", delivered.ToString());
-		Assert.Contains("pass=TestPwd&from=DEMO&to=9876543210&text=Hello\r\nSent to 9876543210, credits left: 99", Log);
+		Assert.Contains("SMS from DEMO to 9876543210: Hi & bye #1", delivered.ToString());
+		Assert.Contains("pass=TestPwd&from=DEMO&to=9876543210&text=Hi & bye #1\r\nSent to 9876543210, credits left: 99", Log);
 		Assert.DoesNotContain("secret", Log);
 	}
 
@@ -76,9 +76,9 @@ public class SendSMSTests
 		var gateway = new Gateway(port);
 		WriteSettings("secret");
 		bool sent = false;
-		Assert.Equal(new[] { "Send SMS: Sent to 9876543210, credits left: 99" }, Boxes(() => sent = sms.SendMessage("9876543210", "Hello there")));
+		Assert.Equal(new[] { "Send SMS: Sent to 9876543210, credits left: 99" }, Boxes(() => sent = sms.SendMessage("9876543210", "Hello & bye = 1 #2")));
 		Assert.True(sent);
-		Assert.Contains("SMS from DEMO to 9876543210: Hello there", delivered.ToString());
+		Assert.Contains("SMS from DEMO to 9876543210: Hello & bye = 1 #2", delivered.ToString());
 	}
 
 	[Fact]
