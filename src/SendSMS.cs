@@ -15,7 +15,7 @@ namespace SendSMS
   [Guid("4B72FC46-C543-4101-80DC-7777848d1357"), ClassInterface(ClassInterfaceType.AutoDual), ComSourceInterfaces(typeof(ISandSMS)), ProgId("SendSMS.SendSMS"), ComVisible(true)]
   public class SendSMS :  ISandSMS, IDisposable
   {
-    string sendapi="",balanceapi="",useriddata="",passwordiddata="",senderiddata="",phone="",message="",userid="",password1="",senderid="";
+    string sendapi="",balanceapi="",useriddata="",passwordiddata="",senderiddata="",phone="",message="",userid="",password="",senderid="";
 
     #region IDisposable Support
     public void Dispose()
@@ -38,7 +38,7 @@ namespace SendSMS
 				sendapi=reader.ReadLine().ToString();
 				balanceapi=reader.ReadLine().ToString();
 				userid=reader.ReadLine().ToString();
-				password1=reader.ReadLine().ToString();
+				password=reader.ReadLine().ToString();
 				senderid=reader.ReadLine().ToString();
 				phone=reader.ReadLine().ToString();
 				message=reader.ReadLine().ToString();
@@ -119,7 +119,7 @@ namespace SendSMS
 				// With no send URL configured nothing is sent, yet the method still returns true.
 				if(sendapi != "")
 				{
-					string myUri = sendapi + "?"+ userid + "=" + useriddata+"&"+password1+"=" + passwordiddata+"&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "=" + WebUtility.UrlEncode(Message);
+					string myUri = sendapi + "?"+ userid + "=" + useriddata+"&"+password+"=" + passwordiddata+"&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "=" + WebUtility.UrlEncode(Message);
 					HttpWebRequest req = (HttpWebRequest) WebRequest.Create(myUri);     
 					req.Timeout=200000;
 					HttpWebResponse resp = (HttpWebResponse) req.GetResponse();
@@ -134,12 +134,12 @@ namespace SendSMS
 						}
 						else
 						{
-							SystemClass.GlobalError.ErrorHandling(100,null,false,sendapi + "?"+ userid + "=" + useriddata+"&"+password1+"=TestPwd&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "= Test Message\r\n"+sr.ReadToEnd(),"Send SMS");
+							SystemClass.GlobalError.ErrorHandling(100,null,false,sendapi + "?"+ userid + "=" + useriddata+"&"+password+"=TestPwd&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "= Test Message\r\n"+sr.ReadToEnd(),"Send SMS");
 						}
 					}
 					else
 					{
-						SystemClass.GlobalError.ErrorHandling(100,null,ShowErrorMsg,sendapi + "?"+ userid + "=" + useriddata+"&"+password1+"=TestPwd&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "= Test Message\r\n"+sr.ReadToEnd() + "\r\n" + resp.StatusDescription,"Send SMS");
+						SystemClass.GlobalError.ErrorHandling(100,null,ShowErrorMsg,sendapi + "?"+ userid + "=" + useriddata+"&"+password+"=TestPwd&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "= Test Message\r\n"+sr.ReadToEnd() + "\r\n" + resp.StatusDescription,"Send SMS");
 					}
 					resp.Close();
 				}
@@ -147,7 +147,7 @@ namespace SendSMS
 			}
 			catch(Exception er)
 			{
-				SystemClass.GlobalError.ErrorHandling(100,null,ShowErrorMsg,sendapi + "?"+ userid + "=" + useriddata+"&"+password1+"=TestPwd&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "= Test Message\r\n"+er.Message,"Send SMS");
+				SystemClass.GlobalError.ErrorHandling(100,null,ShowErrorMsg,sendapi + "?"+ userid + "=" + useriddata+"&"+password+"=TestPwd&"+senderid+"=" + senderiddata + "&" + phone + "=" + MobileNo + "&" + message + "= Test Message\r\n"+er.Message,"Send SMS");
 				return false;
 			}
 		}
@@ -157,7 +157,7 @@ namespace SendSMS
 			// Unlike the other methods, this one has no try block, so file and network errors
 			// reach the caller.
 			SetAPI();
-			string myUri = balanceapi + "?"+userid + "=" + useriddata+"&"+password1+"=" + passwordiddata;
+			string myUri = balanceapi + "?"+userid + "=" + useriddata+"&"+password+"=" + passwordiddata;
 			HttpWebRequest req = (HttpWebRequest) WebRequest.Create(myUri);   
 			HttpWebResponse resp = (HttpWebResponse) req.GetResponse();
 			StreamReader sr = new StreamReader(resp.GetResponseStream());
